@@ -162,7 +162,7 @@ public class BuildScript : MonoBehaviour
                 // The save record keeps the Resources path of the prefab so the building can be
                 // instantiated again on load.
                 var xmlBarracksData = new XML_BarracksData("BuildingPrefabs/" + BuildingPrefab.name, transform.position,
-                    1, _firstCellOrdinalNumber, building.BuildingTimer)
+                    1, _firstCellOrdinalNumber, building.BuildingTimer, new List<int>(), new List<BarracksScript.Stack>())
                 {
                     Inst = buildingObj
                 };
@@ -171,7 +171,7 @@ public class BuildScript : MonoBehaviour
             else if (building is ProducerBuildingScript)
             {
                 var xmlProduceBuildingData = new XML_ProduceBuildingData("BuildingPrefabs/" + BuildingPrefab.name,
-                    transform.position, 1, _firstCellOrdinalNumber, building.BuildingTimer)
+                    transform.position, 1, _firstCellOrdinalNumber, building.BuildingTimer, 0f)
                 {
                     Inst = buildingObj
                 };

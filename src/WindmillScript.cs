@@ -172,7 +172,7 @@ public class WindmillScript : ProducerBuildingScript
                 MaxHp,
                 "Windmill — it will help to supply our kingdom with the source of food.",
                 currLevel,
-                caller:windmillScript);
+                building:windmillScript);
         }
     }
 }
