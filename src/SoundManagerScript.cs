@@ -45,13 +45,7 @@ public class SoundManagerScript : MonoBehaviour
 
     public static void PlaySound(Sound sound)
     {
-        // Sounds are optional: nothing plays when no manager is in the scene.
-        if (Instance == null)
-            return;
-
-        var clip = Instance._clips[sound];
-        if (clip != null)
-            Instance._effectsSource.PlayOneShot(clip);
+        Instance._effectsSource.PlayOneShot(Instance._clips[sound]);
     }
 
     public void PlayClick()
@@ -64,9 +58,6 @@ public class SoundManagerScript : MonoBehaviour
     /// </summary>
     public static void PlayBattleNoise(bool isEnd)
     {
-        if (Instance == null)
-            return;
-
         if (isEnd)
             Instance._noiseSource.Stop();
         else
