@@ -7,9 +7,6 @@ public class BattleTests : GameTest
     const string P = "Canvas/BattlePanel", U = "tap " + P + "/BottomUnitsPanel/UnitContainer(Clone)",
         Attack = "tap " + P + "/BattleButton", Leave = "tap " + P + "/LeaveButton";
 
-    string BuildBarracks() => Run("tap Canvas/DailyBonusPanel/CloseButton", "tap Canvas/BottomPanel/BuildButton",
-        "tap Canvas/BuildPanel/ScrollView/Content/BarracksButton", "tap BarracksBuild(Clone)/BuildButton", "wait 3");
-
     // Units put in through the barracks itself.
     void OpenBattle(int village, params int[] units)
     {

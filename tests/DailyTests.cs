@@ -47,12 +47,8 @@ public class DailyTests : GameTest
     [Fact]
     public void ExpFromAWinMovesTheBarAndRaisesTheLevel()
     {
-        Run("tap Canvas/DailyBonusPanel/CloseButton",
-            "tap Canvas/BottomPanel/BuildButton",
-            "tap Canvas/BuildPanel/ScrollView/Content/BarracksButton",
-            "tap BarracksBuild(Clone)/BuildButton",
-            "wait 3",
-            "tap Canvas/TopPanel/ArmyButton",
+        BuildBarracks();
+        Run("tap Canvas/TopPanel/ArmyButton",
             "tap Canvas/HirePanel/Knight",
             "wait 11",
             "tap Canvas/HirePanel/CloseButton");

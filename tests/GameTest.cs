@@ -47,6 +47,13 @@ public abstract class GameTest : IDisposable
         return output;
     }
 
+    /// <summary>Closes the daily bonus and builds a barracks where its ghost first stands.</summary>
+    protected string BuildBarracks()
+    {
+        return Run("tap Canvas/DailyBonusPanel/CloseButton", "tap Canvas/BottomPanel/BuildButton",
+            "tap Canvas/BuildPanel/ScrollView/Content/BarracksButton", "tap BarracksBuild(Clone)/BuildButton", "wait 3");
+    }
+
     /// <summary>The saved profile, changed as a player's time away would change it.</summary>
     protected void EditProfile(Action<BaseProfile> edit)
     {

@@ -8,12 +8,6 @@ public class HireTests : GameTest
 {
     private const string Hire = "Canvas/HirePanel/", Army = "tap Canvas/TopPanel/ArmyButton";
 
-    private void BuildBarracks()
-    {
-        Run("tap Canvas/DailyBonusPanel/CloseButton", "tap Canvas/BottomPanel/BuildButton",
-            "tap Canvas/BuildPanel/ScrollView/Content/BarracksButton", "tap BarracksBuild(Clone)/BuildButton", "wait 3");
-    }
-
     [Fact]
     public void HiringPaysQueuesAndTrainsUnitsInTurn()
     {

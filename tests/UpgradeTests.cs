@@ -15,12 +15,6 @@ public class UpgradeTests : GameTest
         return Run("tap " + Panel + "/BottomPanel/UpgradeButton");
     }
 
-    private void BuildBarracks()
-    {
-        Run("tap Canvas/BottomPanel/BuildButton", "tap Canvas/BuildPanel/ScrollView/Content/BarracksButton",
-            "drag BarracksBuild(Clone) 700 300", "tap BarracksBuild(Clone)/BuildButton", "wait 3");
-    }
-
     [Fact]
     public void BuildingPanelOpensAndUpgradeRaisesLevelAndEffect()
     {
