@@ -73,14 +73,14 @@ public class BarracksScript : BuildingBaseScript
     public void DeleteDeathUnits(List<int> deathUnits)
     {
         int i = 0;
-        do
+        while (i < deathUnits.Count)
         {
             int deathIndex = deathUnits[i];
             _unitsList.Remove(_unitsList.Find(u => u.UnitIndex == deathIndex));
             // The counter is decremented even if no unit with that index was found.
             GameManagerScript.Instance.CurrentArmyCount--;
             i++;
-        } while (i < deathUnits.Count);
+        }
     }
 
     public void StartProducingUnit(int index)
@@ -161,9 +161,9 @@ public class BarracksScript : BuildingBaseScript
 			return;
 
 		long exitTicks = MApplication.instance.profile.lastExitTime;
-		// Offline seconds since exit, minus BuildingTimer. Example: 100 s away with a 10 s timer
-		// leaves 90 s.
-		long spentSeconds = (System.DateTime.Now.Ticks - exitTicks)/10000000 - (int) BuildingTimer;
+		// Offline seconds since exit, minus BuildingTimer, never below zero. Example: 100 s away with
+		// a 10 s timer leaves 90 s.
+		long spentSeconds = System.Math.Max(0, (System.DateTime.Now.Ticks - exitTicks)/10000000 - (int) BuildingTimer);
 
 		bool isDone = false;
 		while (!isDone)

@@ -61,15 +61,16 @@ public class BuildScript : MonoBehaviour
         // When moving, the building's own cells are released first; otherwise its old footprint
         // would block placing it on or next to itself.
         _grid.OccupyCells(CalculateCellsIndices(), false);
+        BuildButton.gameObject.SetActive(!CheckBuildingPos());
         var build = BuildingToMove.GetComponent<BuildingBaseScript>();
         // BuildingImages is indexed by level minus one, so CurrentLevel must be at least 1 here.
         SetUpgradedImages(build.BuildingImages[build.CurrentLevel - 1]);
         if (!(build is WindmillScript))
             return;
-        var pos = (build as WindmillScript).Animation.transform.localPosition;
+        var pos = _windmillAnimation.transform.localPosition;
         // The propeller height depends on level; AnimationPosY is indexed like BuildingImages.
         pos.y = (build as WindmillScript).AnimationPosY[(build as WindmillScript).CurrentLevel - 1];
-        (build as WindmillScript).Animation.transform.localPosition = pos;
+        _windmillAnimation.transform.localPosition = pos;
     }
 
     private void OnMouseDown()

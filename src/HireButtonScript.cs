@@ -45,7 +45,8 @@ public class HireButtonScript : MonoBehaviour
     };
 
     /// <summary>
-    /// Static, so one hire makes every hire button recheck its lock; each Start adds a handler.
+    /// Static, so one hire makes every hire button recheck its lock; each Start adds a handler and
+    /// OnDestroy removes it.
     /// </summary>
     public static event MethodContainer OnChange;
 
@@ -54,6 +55,11 @@ public class HireButtonScript : MonoBehaviour
         this.GetComponent<Button>().onClick.AddListener(OnClick);
         OnChange += CheckAvailable;
         InfoButton.onClick.AddListener(OnInfoClick);
+    }
+
+    void OnDestroy()
+    {
+        OnChange -= CheckAvailable;
     }
 
     public static void OnChangeEvent()

@@ -87,7 +87,7 @@ public class ProducerBuildingScript : BuildingBaseScript
         var offlineSeconds = (System.DateTime.Now.Ticks - lastExitTime)/10000000 - (int) BuildingTimer;
 
         // Integer math truncates, so short absences below one unit of output yield zero.
-        var resourceCount = (int) offlineSeconds*ProduceRate/ProduceTime;
+        var resourceCount = (int) (offlineSeconds*ProduceRate/ProduceTime);
 
         HarvestOfflineProduced(resourceCount);
     }

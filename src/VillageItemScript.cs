@@ -16,8 +16,7 @@ public class VillageItemScript : BattleItemBaseScript {
             rt.localPosition = Vector3.zero;
             rt.localScale = new Vector3(1, 1, 1);
 
-            var rect = rt.rect;
-            rect.Set(0, 0, parentRectTransform.rect.width, parentRectTransform.rect.height);
+            rt.sizeDelta = new Vector2(parentRectTransform.rect.width, parentRectTransform.rect.height);
 
             part.GetComponent<Image>().sprite = t;
         }

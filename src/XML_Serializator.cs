@@ -11,7 +11,7 @@ public class XML_Serializator
         var extraTypes = new[] { typeof(XML_BuildingDataScript), typeof(XML_ProduceBuildingData), typeof(XML_BarracksData) };
         var serializer = new XmlSerializer(typeof(XML_BuildingsStateScript), extraTypes);
         // FileMode.Create overwrites an existing file.
-        FileStream stream = new FileStream(datapath, FileMode.Create);
+        using FileStream stream = new FileStream(datapath, FileMode.Create);
         serializer.Serialize(stream, state);
         stream.Close();
     }
@@ -21,8 +21,8 @@ public class XML_Serializator
         var extraTypes = new[] { typeof(XML_BuildingDataScript), typeof(XML_ProduceBuildingData), typeof(XML_BarracksData) };
         var serializer = new XmlSerializer(typeof(XML_BuildingsStateScript), extraTypes);
         // FileMode.Open throws if the file does not exist.
-        FileStream stream = new FileStream(datapath, FileMode.Open);
-        XmlReader reader = XmlReader.Create(stream);
+        using FileStream stream = new FileStream(datapath, FileMode.Open);
+        using XmlReader reader = XmlReader.Create(stream);
         var state = serializer.Deserialize(reader) as XML_BuildingsStateScript;
         reader.Close();
         stream.Close();

@@ -135,5 +135,12 @@ public class HireTests : GameTest
         Assert.Contains("Archer/Total text=\"1\"", screen);
         var left = Commands.Find(Hire + "Knight/ProducingProgress").GetComponent<Slider>().value;
         Assert.InRange(left, 0.3f, 0.6f);
+
+        // Time away shorter than the barracks' upgrade left gives no training time, and takes none.
+        Run("tap " + Hire + "CloseButton", "tap Barracks(Clone)", "tap Barracks(Clone)/BuildingPanel/UpgradeButton",
+            "tap Canvas/UpgradePanel/BottomPanel/UpgradeButton");
+        ReturnAfter(TimeSpan.FromSeconds(5));
+        Run(Army);
+        Assert.InRange(Commands.Find(Hire + "Knight/ProducingProgress").GetComponent<Slider>().value, 0.3f, left);
     }
 }

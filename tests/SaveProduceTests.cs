@@ -92,6 +92,13 @@ public class SaveProduceTests : GameTest
         Assert.Contains("GoldLabel text=\"5000\"", screen);
         Assert.Equal(1000, Building<WindmillScript>().ResourcesCount);
         Assert.Equal(1000, Building<MineScript>().ResourcesCount);
+
+        // A month away makes more than an int holds before the division; the buildings still fill.
+        Building<WindmillScript>().ResourcesCount = 0;
+        Building<MineScript>().ResourcesCount = 0;
+        ReturnAfter(TimeSpan.FromDays(30));
+        Assert.Equal(1000, Building<WindmillScript>().ResourcesCount);
+        Assert.Equal(1000, Building<MineScript>().ResourcesCount);
     }
 
     [Fact]
