@@ -13,7 +13,6 @@ public class XML_Serializator
         // FileMode.Create overwrites an existing file.
         using FileStream stream = new FileStream(datapath, FileMode.Create);
         serializer.Serialize(stream, state);
-        stream.Close();
     }
 
     public static XML_BuildingsStateScript DeXml(string datapath)
@@ -24,8 +23,6 @@ public class XML_Serializator
         using FileStream stream = new FileStream(datapath, FileMode.Open);
         using XmlReader reader = XmlReader.Create(stream);
         var state = serializer.Deserialize(reader) as XML_BuildingsStateScript;
-        reader.Close();
-        stream.Close();
         return state;
     }
 }
