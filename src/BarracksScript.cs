@@ -163,7 +163,7 @@ public class BarracksScript : BuildingBaseScript
 		long exitTicks = MApplication.instance.profile.lastExitTime;
 		// Offline seconds since exit, minus BuildingTimer, never below zero. Example: 100 s away with
 		// a 10 s timer leaves 90 s.
-		long spentSeconds = System.Math.Max(0, (System.DateTime.Now.Ticks - exitTicks)/10000000 - (int) BuildingTimer);
+		long spentSeconds = System.Math.Max(0, (System.DateTime.Now.Ticks - exitTicks)/System.TimeSpan.TicksPerSecond - (int) BuildingTimer);
 
 		bool isDone = false;
 		while (!isDone)

@@ -7,8 +7,8 @@ using Random = UnityEngine.Random;
 public class GameManagerScript : MonoBehaviour
 {
     /// <summary>
-    /// Ticks are 100 ns units, so elapsed ticks are divided by 10,000,000 to get seconds before
-    /// comparing with this.
+    /// Elapsed ticks are divided by TimeSpan.TicksPerSecond to get seconds before comparing with
+    /// this.
     /// </summary>
     private const int SecondsInDay = 24*60*60;
     public static GameManagerScript Instance;
@@ -210,8 +210,8 @@ public class GameManagerScript : MonoBehaviour
         }
         else
         {
-            long ticksInSecounds = DateTime.Now.Ticks - _profile.lastBonusEnterTime;
-            long seconds = ticksInSecounds / 10000000;
+            long elapsedTicks = DateTime.Now.Ticks - _profile.lastBonusEnterTime;
+            long seconds = elapsedTicks / TimeSpan.TicksPerSecond;
 
             // A return within one to two days keeps the bonus streak; two days or more resets it
             // to the first reward. Less than a day gives nothing.

@@ -82,9 +82,9 @@ public class ProducerBuildingScript : BuildingBaseScript
     protected virtual void CalculateOfflineProduce()
     {
         var lastExitTime = MApplication.instance.profile.lastExitTime;
-        // Ticks are 100 ns, so dividing by ten million gives whole seconds away; time still
+        // Dividing the ticks by TicksPerSecond gives whole seconds away; time still
         // counted on BuildingTimer is subtracted so nothing is produced during construction.
-        var offlineSeconds = (System.DateTime.Now.Ticks - lastExitTime)/10000000 - (int) BuildingTimer;
+        var offlineSeconds = (System.DateTime.Now.Ticks - lastExitTime)/System.TimeSpan.TicksPerSecond - (int) BuildingTimer;
 
         // Integer math truncates, so short absences below one unit of output yield zero.
         var resourceCount = (int) (offlineSeconds*ProduceRate/ProduceTime);
