@@ -141,8 +141,7 @@ public class BarracksScript : BuildingBaseScript
 
     public int GetUnitsCount(int index)
     {
-        int count = _unitsList.Count(u => u.UnitIndex == index);
-        return count;
+        return _unitsList.Count(u => u.UnitIndex == index);
     }
 
     public List<int> GetUnitsIndices()

@@ -69,7 +69,7 @@ public class BuildScript : MonoBehaviour
             return;
         var pos = _windmillAnimation.transform.localPosition;
         // The propeller height depends on level; AnimationPosY is indexed like BuildingImages.
-        pos.y = (build as WindmillScript).AnimationPosY[(build as WindmillScript).CurrentLevel - 1];
+        pos.y = (build as WindmillScript).AnimationPosY[build.CurrentLevel - 1];
         _windmillAnimation.transform.localPosition = pos;
     }
 

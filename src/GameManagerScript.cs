@@ -266,8 +266,7 @@ public class GameManagerScript : MonoBehaviour
         int levelupMultiplier = 0;
         for (int i = 0; i < CurrentLevel; i++)
         {
-            int newMult = 2 + i;
-            levelupMultiplier += newMult;
+            levelupMultiplier += 2 + i;
         }
         for (int i = 0; i < levelupMultiplier; i++)
         {
@@ -297,8 +296,7 @@ public class GameManagerScript : MonoBehaviour
         int levelupMultiplier = 0;
         for (int i = 0; i < CurrentLevel; i++)
         {
-            int newMult = 2 + i;
-            levelupMultiplier += newMult;
+            levelupMultiplier += 2 + i;
         }
         for (int i = 0; i < levelupMultiplier; i++)
         {
@@ -311,8 +309,7 @@ public class GameManagerScript : MonoBehaviour
         int levelupPrevMultiplier = 0;
         for (int i = 0; i < CurrentLevel - 1; i++)
         {
-            int newMult = 2 + i;
-            levelupPrevMultiplier += newMult;
+            levelupPrevMultiplier += 2 + i;
         }
         for (int i = 0; i < levelupPrevMultiplier; i++)
         {
@@ -322,7 +319,7 @@ public class GameManagerScript : MonoBehaviour
 
         // The slider never shows below 0.307; progress fills the remaining 0.693. Example: level 1
         // with 125 exp gives 0.307 + 0.693 * 0.5 = 0.6535.
-        float value = (0 + 0.307f) + ((1 - 0.307f)*((CurrentExp-prevLevelNeedExp)/(needExp-prevLevelNeedExp)));
+        float value = 0.307f + ((1 - 0.307f)*((CurrentExp-prevLevelNeedExp)/(needExp-prevLevelNeedExp)));
 
         UiManagerScript.Instance.ExpSlider.value = value;
     }

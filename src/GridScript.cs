@@ -98,8 +98,8 @@ public class GridScript : MonoBehaviour
             for (int j = 0; j < GridSize; j++)
             {
                 // Isometric projection, e.g. cell (1,2) sits at x = dx, y = 3*dy.
-                var x = ((float)j - (float)i) * _dx;
-                var y = ((float)i + (float)j) * _dy;
+                var x = (j - i) * _dx;
+                var y = (i + j) * _dy;
                 GameObject tile = Instantiate(TilePrefab) as GameObject;
                 _gridCells.Add(tile);
                 _grid[i, j] = tile;

@@ -75,8 +75,7 @@ public class MineScript : ProducerBuildingScript
         {
             GameManagerScript.Instance.CurrentGoldCount += toAdd;
             // The remainder keeps the partial cycle; in the example, 2800 - 2000 leaves 800.
-            var newValue = total - toAdd;
-            ResourcesCount = newValue;
+            ResourcesCount = total - toAdd;
         }
         else
         {

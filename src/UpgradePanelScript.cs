@@ -82,7 +82,7 @@ public class UpgradePanelScript : MonoBehaviour
         {
             ResourcesContainer.SetActive(true);
             _producerBuilding = building as ProducerBuildingScript;
-            ResourcesText.text = ((int)(building as ProducerBuildingScript).ResourcesCount).ToString();
+            ResourcesText.text = ((int)_producerBuilding.ResourcesCount).ToString();
             if (building is WindmillScript)
             {
                 ResourcesIcon.sprite = Resources.Load<Sprite>("art/food");

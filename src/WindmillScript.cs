@@ -105,9 +105,7 @@ public class WindmillScript : ProducerBuildingScript
         {
             GameManagerScript.Instance.CurrentFoodCount += stockCount;
             // The part below one full load stays as the windmill's stock.
-            var leftover = sum - stockCount;
-            ResourcesCount = leftover;
-
+            ResourcesCount = sum - stockCount;
         }
         else
         {
@@ -160,19 +158,14 @@ public class WindmillScript : ProducerBuildingScript
         }
         else
         {
-            var panel = UiManagerScript.Instance.UpgradeUiPanel.GetComponent<UpgradePanelScript>();
-            const string title = "Windmill";
-            var image = BuildingImages[CurrentLevel - 1];
-            var currLevel = CurrentLevel;
-            var windmillScript = this;
-            panel.
+            UiManagerScript.Instance.UpgradeUiPanel.GetComponent<UpgradePanelScript>().
                 InitPanel
-                (title,
-                image,
+                ("Windmill",
+                BuildingImages[CurrentLevel - 1],
                 MaxHp,
                 "Windmill — it will help to supply our kingdom with the source of food.",
-                currLevel,
-                building:windmillScript);
+                CurrentLevel,
+                building:this);
         }
     }
 }

@@ -22,7 +22,6 @@ public class XML_Serializator
         // FileMode.Open throws if the file does not exist.
         using FileStream stream = new FileStream(datapath, FileMode.Open);
         using XmlReader reader = XmlReader.Create(stream);
-        var state = serializer.Deserialize(reader) as XML_BuildingsStateScript;
-        return state;
+        return serializer.Deserialize(reader) as XML_BuildingsStateScript;
     }
 }
