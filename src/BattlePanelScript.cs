@@ -162,36 +162,36 @@ public class BattlePanelScript : MonoBehaviour
                 #region towers cases
 
                 case 5:
-                    var hpByLvl = new[] {450, 600, 750};
+                    var archerHpByLvl = new[] {450, 600, 750};
                     item.InitBattleItem
                         ("Archer tower",
-                            hpByLvl[buildingInfo.Level - 1],
+                            archerHpByLvl[buildingInfo.Level - 1],
                             GetImages("tower_archer0", 2, buildingInfo.Level),
                             0,
                             10 + 5*(buildingInfo.Level - 1),
                             3);
                     break;
                 case 6:
-                    var hpByLvl1 = new[] {700, 900, 1200};
-                    var dmgLvl = new[] {15, 20, 30};
+                    var cannonHpByLvl = new[] {700, 900, 1200};
+                    var cannonDmgByLvl = new[] {15, 20, 30};
                     item.InitBattleItem
                         ("Cannon tower",
-                            hpByLvl1[buildingInfo.Level - 1],
+                            cannonHpByLvl[buildingInfo.Level - 1],
                             GetImages("tower_cannon0", 2, buildingInfo.Level),
                             0,
-                            dmgLvl[buildingInfo.Level - 1],
+                            cannonDmgByLvl[buildingInfo.Level - 1],
                             4);
                     break;
                 case 7:
-                    var maxHplvl = new[] { 1000, 1300, 1700 };
-                    var dmgLvl1 = new[] { 20, 40, 50 };
+                    var wizardHpByLvl = new[] { 1000, 1300, 1700 };
+                    var wizardDmgByLvl = new[] { 20, 40, 50 };
 
                     item.InitBattleItem
                         ("Wizard tower",
-                            maxHplvl[buildingInfo.Level - 1],
+                            wizardHpByLvl[buildingInfo.Level - 1],
                             GetImages("tower_magic0", 2, buildingInfo.Level),
                             0,
-                            dmgLvl1[buildingInfo.Level - 1],
+                            wizardDmgByLvl[buildingInfo.Level - 1],
                             5);
                     break;
 
@@ -239,9 +239,9 @@ public class BattlePanelScript : MonoBehaviour
         panelRt.localPosition = Vector3.zero;
         panelRt.localScale = new Vector3(1, 1, 1);
 
-        var prefUnit = UnitBaseScript.GetUnit(index);
+        var unit = UnitBaseScript.GetUnit(index);
 
-        item.InitBattleItem(prefUnit.UnitName, prefUnit.MaxHp, unitImage, 0, prefUnit.Attack, prefUnit.AttackSpeed);
+        item.InitBattleItem(unit.UnitName, unit.MaxHp, unitImage, 0, unit.Attack, unit.AttackSpeed);
 
         _forwardItems.Add(item);
         // Every unit sent forward is recorded so it is removed from the barracks when the battle
@@ -270,29 +270,29 @@ public class BattlePanelScript : MonoBehaviour
         panelRt.localScale = new Vector3(1, 1, 1);
 
 
-        Sprite unit_sprite = new Sprite();
+        Sprite unitSprite = new Sprite();
         switch (index)
         {
             case 0:
-                unit_sprite = Resources.Load<Sprite>("art/icon_knight");
+                unitSprite = Resources.Load<Sprite>("art/icon_knight");
                 break;
             case 1:
-                unit_sprite = Resources.Load<Sprite>("art/icon_archer");
+                unitSprite = Resources.Load<Sprite>("art/icon_archer");
                 break;
             case 2:
-                unit_sprite = Resources.Load<Sprite>("art/icon_ogre");
+                unitSprite = Resources.Load<Sprite>("art/icon_ogre");
                 break;
             case 3:
-                unit_sprite = Resources.Load<Sprite>("art/icon_wizard");
+                unitSprite = Resources.Load<Sprite>("art/icon_wizard");
                 break;
             case 4:
-                unit_sprite = Resources.Load<Sprite>("art/icon_titan");
+                unitSprite = Resources.Load<Sprite>("art/icon_titan");
                 break;
             case 5:
-                unit_sprite = Resources.Load<Sprite>("art/icon_death");
+                unitSprite = Resources.Load<Sprite>("art/icon_death");
                 break;
         }
-        item.transform.GetChild(0).GetComponent<UnitContainerScript>().InitUnitContainer(unit_sprite, unitsCount, index);
+        item.transform.GetChild(0).GetComponent<UnitContainerScript>().InitUnitContainer(unitSprite, unitsCount, index);
     }
 
     private List<Sprite> GetImages(string buildingName, int parts, int level)
@@ -333,12 +333,12 @@ public class BattlePanelScript : MonoBehaviour
     {
         var allItemsHp = _villageItems.Sum(v => v.Hp);
 
-        // Share of building health lost: with 10000 total and 4000 left, destroyK is 0.6 and pays
-        // 60% of the rewards.
-        var destroyK = (_maxBuildingsHp - allItemsHp)/_maxBuildingsHp;
+        // Share of building health lost: with 10000 total and 4000 left, destroyedShare is 0.6 and
+        // pays 60% of the rewards.
+        var destroyedShare = (_maxBuildingsHp - allItemsHp)/_maxBuildingsHp;
 
-        _currentFoodReward = (int)(_foodReward*destroyK);
-        _currentGoldReward = (int)(_goldReward * destroyK);
+        _currentFoodReward = (int)(_foodReward*destroyedShare);
+        _currentGoldReward = (int)(_goldReward * destroyedShare);
 
         FoodText.text = _currentFoodReward.ToString();
         GoldText.text = _currentGoldReward.ToString();

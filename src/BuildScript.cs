@@ -231,9 +231,9 @@ public class BuildScript : MonoBehaviour
         // Picks the cell centre closest to the pointer; on ties, IndexOf takes the first such
         // cell.
         var pos = init ? transform.position : _mainCam.ScreenToWorldPoint(Input.mousePosition);
-        foreach (var pos2 in _cellsPos)
+        foreach (var cellPos in _cellsPos)
         {
-            _deltas.Add(Vector2.Distance(pos, pos2));
+            _deltas.Add(Vector2.Distance(pos, cellPos));
         }
         var min = _deltas.Min();
         var minIndex = _deltas.IndexOf(min);

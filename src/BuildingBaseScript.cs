@@ -298,8 +298,8 @@ public class BuildingBaseScript : MonoBehaviour
     {
         // Progress runs from 0 to 1 over the stage time; e.g. a stage of 300 with 75 left gives
         // 0.75. A stage time of 0 divides by zero and gives NaN.
-        var curTime = (UpgradeCosts[CurrentLevel - 1].Time - _buildingTimer)/UpgradeCosts[CurrentLevel - 1].Time;
-        _fillImage.fillAmount = curTime;
+        var progress = (UpgradeCosts[CurrentLevel - 1].Time - _buildingTimer)/UpgradeCosts[CurrentLevel - 1].Time;
+        _fillImage.fillAmount = progress;
     }
 
     private void EndBuild()

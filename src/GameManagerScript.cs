@@ -363,20 +363,20 @@ public class GameManagerScript : MonoBehaviour
         // amounts, shown as a preview.
         int gold = 500*(_profile.dailyBonusRow + 1);
         int food = 500 * (_profile.dailyBonusRow + 1);
-        int goldDoubled = 500 * (_profile.dailyBonusRow + 2);
-        int foodDoubled = 500 * (_profile.dailyBonusRow + 2);
+        int nextGold = 500 * (_profile.dailyBonusRow + 2);
+        int nextFood = 500 * (_profile.dailyBonusRow + 2);
 
         _profile.dailyBonusRow++;
         // After the seventh day the streak restarts, with no next-day preview shown.
         if (_profile.dailyBonusRow > 6)
         {
             _profile.dailyBonusRow = 0;
-            goldDoubled = 0;
-            foodDoubled = 0;
+            nextGold = 0;
+            nextFood = 0;
         }
 
         AddReward(gold,food,0,true);
-        UiManagerScript.Instance.ShowDailyBonus(gold,food,goldDoubled,foodDoubled);
+        UiManagerScript.Instance.ShowDailyBonus(gold,food,nextGold,nextFood);
     }
 
     /// <summary>

@@ -105,8 +105,8 @@ public class HireButtonScript : MonoBehaviour
 
     private void CheckProducing()
     {
-        var unitsint = _barracks.UnitsProducingStack.FindAll(u => u.Index == Index);
-        if (!unitsint.Any())
+        var queuedUnits = _barracks.UnitsProducingStack.FindAll(u => u.Index == Index);
+        if (!queuedUnits.Any())
         {
             _isProducing = false;
             ProducingProgress.SetActive(false);
@@ -117,12 +117,12 @@ public class HireButtonScript : MonoBehaviour
         ProducingProgress.SetActive(true);
         TimeCost.SetActive(false);
         // The smallest remaining time belongs to the unit that will finish first.
-        var time = unitsint.Min(u => u.Time);
+        var time = queuedUnits.Min(u => u.Time);
         var maxTime = UnitBaseScript.GetUnit(Index).HireCost.Time;
         var slider = ProducingProgress.GetComponent<Slider>();
         // Gives the remaining fraction, e.g. 3 of 10 seconds gives 0.3.
         slider.value = time / maxTime;
-        UnitsInProgressCount.text = unitsint.Count.ToString();
+        UnitsInProgressCount.text = queuedUnits.Count.ToString();
     }
 
     private void CheckAvailable()

@@ -68,8 +68,8 @@ public class MineScript : ProducerBuildingScript
         // Offline output is counted in whole cycles; e.g. Capacity 1000, 2500 produced plus 300
         // held gives 2 cycles, 2000 gold.
         var total = resourcesCount + (int) ResourcesCount;
-        var iter = total / Capacity;
-        var toAdd = iter * ProduceRate;
+        var fullLoads = total / Capacity;
+        var toAdd = fullLoads * ProduceRate;
         var newScore = GameManagerScript.Instance.CurrentGoldCount + toAdd;
         if (newScore <= GameManagerScript.Instance.MaxGoldCount)
         {

@@ -95,10 +95,10 @@ public class UiManagerScript : MonoBehaviour
 
         // Limits keep the camera's view within the background; a background smaller than the view
         // makes min exceed max.
-        var minWidth = Background.bounds.min.x + orthographicWidth/2f;
-        var maxWidth = Background.bounds.max.x - orthographicWidth/2f;
-        var minHeight = Background.bounds.min.y + orthographicHeight/2f;
-        var maxHeight = Background.bounds.max.y - orthographicHeight / 2f;
+        var minX = Background.bounds.min.x + orthographicWidth/2f;
+        var maxX = Background.bounds.max.x - orthographicWidth/2f;
+        var minY = Background.bounds.min.y + orthographicHeight/2f;
+        var maxY = Background.bounds.max.y - orthographicHeight / 2f;
 
         foreach (Touch touch in Input.touches)
         {
@@ -108,31 +108,31 @@ public class UiManagerScript : MonoBehaviour
                 continue;
             }
             var pos = touch.deltaPosition;
-            const float koef = 20f;
+            const float pixelsPerUnit = 20f;
             // 20 screen pixels move the camera one world unit.
-            pos /= koef;
+            pos /= pixelsPerUnit;
 
             var camPos = cam.transform.position;
 
             // Subtracting makes the map follow the finger.
             camPos.x -= pos.x;
             camPos.y -= pos.y;
-            if (camPos.x < minWidth)
+            if (camPos.x < minX)
             {
-                camPos.x = minWidth;
+                camPos.x = minX;
             }
-            else if (camPos.x > maxWidth)
+            else if (camPos.x > maxX)
             {
-                camPos.x = maxWidth;
+                camPos.x = maxX;
             }
 
-            if (camPos.y < minHeight)
+            if (camPos.y < minY)
             {
-                camPos.y = minHeight;
+                camPos.y = minY;
             }
-            else if (camPos.y > maxHeight)
+            else if (camPos.y > maxY)
             {
-                camPos.y = maxHeight;
+                camPos.y = maxY;
             }
 
             cam.transform.position = camPos;

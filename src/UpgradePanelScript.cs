@@ -73,10 +73,10 @@ public class UpgradePanelScript : MonoBehaviour
         WindmillThing.SetActive(titleText == "Windmill");
         if (WindmillThing.activeSelf)
         {
-            var rect = WindmillThing.GetComponent<RectTransform>().localPosition;
+            var position = WindmillThing.GetComponent<RectTransform>().localPosition;
             // Level must be 1 to 3 here, or the index falls outside the offsets array.
-            rect.y = _windmillThingPositions[level - 1];
-            WindmillThing.GetComponent<RectTransform>().localPosition = rect;
+            position.y = _windmillThingPositions[level - 1];
+            WindmillThing.GetComponent<RectTransform>().localPosition = position;
         }
         if (building)
         {
@@ -119,7 +119,7 @@ public class UpgradePanelScript : MonoBehaviour
 
     private void SetImage(IEnumerable<Sprite> sprites)
     {
-        foreach (var t in sprites)
+        foreach (var sprite in sprites)
         {
             var part = Instantiate(BuildingImagePartPrefab) as GameObject;
             part.transform.parent = BuildingImageContainer.transform;
@@ -131,7 +131,7 @@ public class UpgradePanelScript : MonoBehaviour
 
             rt.sizeDelta = new Vector2(parentRectTransform.rect.width, parentRectTransform.rect.height);
             
-            part.GetComponent<Image>().sprite = t;
+            part.GetComponent<Image>().sprite = sprite;
         }
     }
 

@@ -7,7 +7,7 @@ public class VillageItemScript : BattleItemBaseScript {
         base.SetImages(sprites);
         // Each sprite becomes a stacked image part in ImagePartsContainer, at local zero with unit
         // scale.
-        foreach (var t in sprites) {
+        foreach (var sprite in sprites) {
             var part = Instantiate(BattlePanelScript.Instance.BattleItemImagePartPrefab) as GameObject;
             part.transform.parent = ImagePartsContainer.transform;
 
@@ -18,7 +18,7 @@ public class VillageItemScript : BattleItemBaseScript {
 
             rt.sizeDelta = new Vector2(parentRectTransform.rect.width, parentRectTransform.rect.height);
 
-            part.GetComponent<Image>().sprite = t;
+            part.GetComponent<Image>().sprite = sprite;
         }
     }
 

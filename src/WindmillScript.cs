@@ -97,8 +97,8 @@ public class WindmillScript : ProducerBuildingScript
 
         // Offline output is paid in whole full loads: with Capacity 1000 and sum 2500, two loads
         // (2000) are added and 500 stays in the windmill.
-        var numOfHarvestPanels = sum / Capacity;
-        var stockCount = numOfHarvestPanels * ProduceRate;
+        var fullLoads = sum / Capacity;
+        var stockCount = fullLoads * ProduceRate;
 
         var currResources = GameManagerScript.Instance.CurrentFoodCount + stockCount;
         if (currResources <= GameManagerScript.Instance.MaxFoodCount)
