@@ -164,7 +164,7 @@ public class GameManagerScript : MonoBehaviour
             // Item.Name is a Resources path, so each prefab must sit under a Resources folder.
             item.Inst = Instantiate(Resources.Load(item.Name), item.Position,
                 Quaternion.identity) as GameObject;
-            item.Estate();
+            item.Restore();
 
         }
     }

@@ -24,16 +24,16 @@ public class XML_BarracksData : XML_BuildingDataScript
 	[XmlElement ("StackList")]
 	public List<BarracksScript.Stack> StackList { get; set; }
 
-	public override void Estate ()
+	public override void Restore ()
 	{
 		var barracks = _inst.GetComponent<BarracksScript> ();
-		// Units are recreated before the producing stack is assigned and before base.Estate sets
+		// Units are recreated before the producing stack is assigned and before base.Restore sets
 		// level and timer.
 		foreach (int index in UnitsList) {
 			barracks.CreateUnit (index);
 		}
 		barracks.UnitsProducingStack = StackList;
-		base.Estate ();
+		base.Restore ();
 	}
 
 	public override void Update ()

@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 using System;
 
 /// <summary>
-/// Saved state of one placed building. Update copies from the live instance, and Estate applies the
+/// Saved state of one placed building. Update copies from the live instance, and Restore applies the
 /// state to a newly created one.
 /// </summary>
 [XmlType("BuildingData")]
@@ -26,7 +26,7 @@ public class XML_BuildingDataScript
     }
 
     /// <summary>
-    /// Write-only, so XmlSerializer skips it. It must be set before Estate or Update can do
+    /// Write-only, so XmlSerializer skips it. It must be set before Restore or Update can do
     /// anything.
     /// </summary>
     public GameObject Inst
@@ -45,7 +45,7 @@ public class XML_BuildingDataScript
     [XmlElement("BuildingTime")]
     public float BuildingTime { get; set; }
 
-    public virtual void Estate()
+    public virtual void Restore()
     {
         // BuildingTime is the remaining build seconds, and the time passed since the last exit is
         // taken off it.

@@ -15,11 +15,11 @@ public class XML_ProduceBuildingData : XML_BuildingDataScript
     [XmlElement("ResourcesCount")]
     public float ResourcesCount { get; set; }
 
-    public override void Estate()
+    public override void Restore()
     {
-        // The count is set before base.Estate, so it is in place when SetupAfterLoading runs.
+        // The count is set before base.Restore, so it is in place when SetupAfterLoading runs.
         _inst.GetComponent<ProducerBuildingScript>().ResourcesCount = ResourcesCount;
-        base.Estate();
+        base.Restore();
     }
 
     public override void Update()
