@@ -384,14 +384,8 @@ public class BattlePanelScript : MonoBehaviour
             var unit = _forwardItems[i];
             unit.TakeDamage(_villageDps * Time.deltaTime);
 
-            if (_forwardItems.Count < lastListCount)
-            {
-
-            }
-            else
-            {
+            if (_forwardItems.Count >= lastListCount)
                 i++;
-            }
         } while (i < _forwardItems.Count);
 
     }

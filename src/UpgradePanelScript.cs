@@ -54,7 +54,7 @@ public class UpgradePanelScript : MonoBehaviour
 
     public void InitPanel(string titleText, List<Sprite> buildingImages, int hp, string curLvlText, int level,
                           BuildingBaseScript buildingRef = null,
-                          string nextLvlText = "", int time = 0, int cost = 0, Sprite costImage = null, int attack = 0,BuildingBaseScript building = null)
+                          string nextLvlText = "", int time = 0, int cost = 0, Sprite costImage = null, int attack = 0,BuildingBaseScript producerBuilding = null)
     {
         _building = buildingRef;
         WindowTitleText.text = titleText;
@@ -78,16 +78,16 @@ public class UpgradePanelScript : MonoBehaviour
             position.y = _windmillThingPositions[level - 1];
             WindmillThing.GetComponent<RectTransform>().localPosition = position;
         }
-        if (building)
+        if (producerBuilding)
         {
             ResourcesContainer.SetActive(true);
-            _producerBuilding = building as ProducerBuildingScript;
+            _producerBuilding = producerBuilding as ProducerBuildingScript;
             ResourcesText.text = ((int)_producerBuilding.ResourcesCount).ToString();
-            if (building is WindmillScript)
+            if (producerBuilding is WindmillScript)
             {
                 ResourcesIcon.sprite = Resources.Load<Sprite>("art/food");
             }
-            else if (building is MineScript)
+            else if (producerBuilding is MineScript)
             {
                 ResourcesIcon.sprite = Resources.Load<Sprite>("art/gold");
             }

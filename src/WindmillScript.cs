@@ -165,7 +165,7 @@ public class WindmillScript : ProducerBuildingScript
                 MaxHp,
                 "Windmill — it will help to supply our kingdom with the source of food.",
                 CurrentLevel,
-                building:this);
+                producerBuilding:this);
         }
     }
 }

@@ -22,7 +22,7 @@ public class WizardTowerScript : MilitaryBuildingScript
         AttackPower = dmgLvl[CurrentLevel - 1];
         AttackRate = attackRateBylvl[CurrentLevel - 1];
 
-        // Each cost is food, gold, then build time in seconds, so 15*60 is fifteen minutes; entry
+        // Each cost is gold, food, then build time in seconds, so 15*60 is fifteen minutes; entry
         // [CurrentLevel] is the next upgrade.
         UpgradeCosts = new[]
                            {
